@@ -40,14 +40,15 @@ namespace BrilaVoBridge
         {
             logFile = "";
             exitCode = 1;
-            if (string.IsNullOrWhiteSpace(ConfigTool))
+            var configTool = ConfigTool;
+            if (string.IsNullOrWhiteSpace(configTool))
             {
                 return "Sidexis 4 was not found.";
             }
 
             Directory.CreateDirectory(ExchangeFolder);
             logFile = ConfigLogFile;
-            var message = RunConfigTool(string.Format("register WelneVia \"{0}\" \"{1}\"", ExchangeFolder, logFile), out exitCode);
+            var message = RunConfigTool(configTool, string.Format("register WelneVia \"{0}\" \"{1}\"", ExchangeFolder, logFile), out exitCode);
             if (exitCode == 0)
             {
                 StopSidexisWatcher();
@@ -68,9 +69,10 @@ namespace BrilaVoBridge
 
         public void ClearSidexisConfiguration()
         {
-            if (!string.IsNullOrWhiteSpace(ConfigTool))
+            var configTool = ConfigTool;
+            if (!string.IsNullOrWhiteSpace(configTool))
             {
-                RunConfigTool(string.Format("unregister WelneVia \"{0}\"", ConfigLogFile), out _);
+                RunConfigTool(configTool, string.Format("unregister WelneVia \"{0}\"", ConfigLogFile), out _);
             }
         }
 
@@ -92,13 +94,13 @@ namespace BrilaVoBridge
             }
         }
 
-        private string RunConfigTool(string arguments, out int exitCode)
+        private string RunConfigTool(string configTool, string arguments, out int exitCode)
         {
             var message = "";
             exitCode = -1;
             for (var attempt = 0; attempt < _syncAttempts && exitCode != 0; attempt++)
             {
-                var startInfo = new ProcessStartInfo(ConfigTool, arguments)
+                var startInfo = new ProcessStartInfo(configTool, arguments)
                 {
                     UseShellExecute = false,
                     RedirectStandardOutput = true,
