@@ -53,11 +53,11 @@ namespace WelneVia
             try
             {
                 // launch WelneVia after install
-                var executionDir = Assembly.GetExecutingAssembly().Location;
+                var executablePath = Assembly.GetExecutingAssembly().Location;
                 // The working directory is set to the install folder first so the launched process
                 // resolves relative files from there, not from the installer's directory.
-                Directory.SetCurrentDirectory(Path.GetDirectoryName(executionDir));
-                Process.Start(executionDir);
+                Directory.SetCurrentDirectory(Path.GetDirectoryName(executablePath));
+                Process.Start(executablePath);
             }
             catch (Exception ex)
             {
