@@ -109,8 +109,7 @@ namespace WelneVia
                                         message = "Error: " + message + "\nDo you want open log file?";
                                         if (System.Windows.MessageBox.Show(message, "Info", MessageBoxButton.YesNo) == MessageBoxResult.Yes)
                                         {
-                                            var fi = new FileInfo(logFile);
-                                            Process.Start(fi.FullName);
+                                            Process.Start(new FileInfo(logFile).FullName);
                                         }
                                     }
                                     else
